@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[System.Serializable]
+public class SectionBuyOverlayData {
+    public string sectionName;
+    public GameObject buyOverlay;
+    public Text priceText;
+}
