@@ -1,5 +1,3 @@
-using CustomAttributes;
-
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Data asset generated from the Airtable assets table.
+/// </summary>
+public class AssetList : ScriptableObject {
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+/// <summary>
+/// A character dropped onto another plays the interaction that CharInteractionsMap gives for the pair.
+/// </summary>
+[RequireComponent(typeof(Draggable))]
+public class Character : MonoBehaviour {
+    [SerializeField]
+    private string characterName;
+    [Tooltip("CharacterInteractionsAsset.asset from Assets/Data")]
+    [SerializeField]
+    private CharInteractionsMap interactionsMap;
+
+    public string GetName() {
+        return characterName;
+    }
+
+    void Awake() {
+        Draggable.OnAnyDraggedEndEvent += OnAnyDropped;
+    }
+
+    void OnDestroy() {
+        Draggable.OnAnyDraggedEndEvent -= OnAnyDropped;
+    }
+
+    void OnAnyDropped(Draggable dropped) {
+        if (dropped.gameObject != gameObject) {
+            return;
+        }
+        var bounds = GetComponent<Collider2D>().bounds;
+        foreach (var other in FindObjectsOfType<Character>()) {
+            if (other == this) {
+                continue;
+            }
+            var otherBounds = other.GetComponent<Collider2D>().bounds;
+            if (bounds.min.x <= otherBounds.max.x && otherBounds.min.x <= bounds.max.x &&
+                bounds.min.y <= otherBounds.max.y && otherBounds.min.y <= bounds.max.y) {
+                var trigger = interactionsMap.GetTrigger(this, other);
+                if (trigger != null) {
+                    GetComponent<Animator>().SetTrigger(trigger);
+                }
+                return;
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Data asset generated from the Airtable snap channels table.
+/// </summary>
+public class SnapChannelList : ScriptableObject {
+}
