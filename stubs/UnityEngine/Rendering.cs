@@ -71,9 +71,10 @@ namespace UnityEngine {
     }
 
     /// <summary>Plays nothing aloud: it logs each play and stop, and is playing from Play until the clip's
-    /// length of game time has passed, unless it loops.</summary>
+    /// length of game time has passed, unless it loops. A new clip stops it, as in Unity.</summary>
     public class AudioSource : Behaviour {
-        public AudioClip clip;
+        [SerializeField] private AudioClip m_Clip;
+        public AudioClip clip { get { return m_Clip; } set { if (value != m_Clip) playing = false; m_Clip = value; } }
         public bool loop;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         [NonSerialized] private bool playing;
