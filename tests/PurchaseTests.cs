@@ -168,6 +168,25 @@ public class PurchaseTests {
     }
 
     [Fact]
+    public void TheWrapperUnlocksOrRemovesItsChildSection() {
+        using (var world = new TestWorld()) {
+            world.StartGame();
+            var wrapper = Object.FindObjectsOfType<LockedSectionWrapper>()[0];
+            wrapper.Unlock();
+            Assert.True(Shown("Flower"));
+            Host.Frame();
+            Assert.Empty(Object.FindObjectsOfType<LockedSection>());
+
+            world.StartGame();
+            Assert.False(Shown("Flower"));
+            Object.FindObjectsOfType<LockedSectionWrapper>()[0].Destroy();
+            Host.Frame();
+            Assert.Empty(Object.FindObjectsOfType<LockedSection>());
+            Assert.False(Shown("Flower"));
+        }
+    }
+
+    [Fact]
     public void AnalyticsStartsEachServiceAndLogsPurchasesToEach() {
         using (var world = new TestWorld()) {
             Host.LoadScene("Game");
