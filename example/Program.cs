@@ -77,15 +77,16 @@ public static class Program {
 
     static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
 
-    /// <summary>A finger down at the first world point, moved over the frames to the second, then lifted.
-    /// Both points are turned into screen points before it moves, as a finger stays on the glass.</summary>
+    /// <summary>A finger down at the first world point, moved over the frames to the second, held there as
+    /// long again, then lifted. Both points are turned into screen points before it moves, as a finger
+    /// stays on the glass while the view scrolls under it.</summary>
     static void Drag(float x1, float y1, float x2, float y2, int moveFrames) {
         var from = Camera.main.WorldToScreenPoint(new Vector3(x1, y1));
         var to = Camera.main.WorldToScreenPoint(new Vector3(x2, y2));
         Input.Set(true, true, false, from);
         Host.Frame();
-        for (int i = 1; i <= moveFrames; i++) {
-            float t = (float)i / moveFrames;
+        for (int i = 1; i <= 2 * moveFrames; i++) {
+            float t = Math.Min(1f, (float)i / moveFrames);
             Input.Set(false, true, false, new Vector3(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t));
             Host.Frame();
         }
