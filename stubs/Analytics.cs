@@ -22,7 +22,7 @@ namespace FlurryAnalytics {
 }
 
 namespace Firebase {
-    public enum DependencyStatus { Available, UnavailableDisabled, UnavailableInvalid, UnavilableMissing, UnavailablePermission, UnavailableUpdating, UnavailableUpdaterequired, UnavailableOther }
+    public enum DependencyStatus { Available, UnavailableOther }
 
     public static class FirebaseApp {
         public static Task<DependencyStatus> CheckAndFixDependenciesAsync() { return Task.FromResult(DependencyStatus.Available); }

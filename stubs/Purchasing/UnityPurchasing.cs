@@ -8,10 +8,10 @@ using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine.Purchasing {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
+    public enum PurchaseFailureReason { PaymentDeclined, Unknown }
 
     public interface IStoreListener {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);

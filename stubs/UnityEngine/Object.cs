@@ -115,7 +115,6 @@ namespace UnityEngine {
         }
 
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
     }
 
@@ -129,7 +128,6 @@ namespace UnityEngine {
                 Host.ActivationChanged(gameObject);
             }
         }
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour {
