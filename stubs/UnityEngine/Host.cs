@@ -109,7 +109,11 @@ namespace UnityEngine {
         public static bool Click(string name) {
             var button = FindObjectsOfTypeAlive<UI.Button>().FirstOrDefault(b => b.name == name && b.enabled && Visible(b.gameObject));
             if (button == null) return false;
-            button.onClick.Invoke();
+            try {
+                button.onClick.Invoke();
+            } catch (Exception e) {
+                Report(e, "a click on " + name);
+            }
             return true;
         }
 
@@ -219,9 +223,14 @@ namespace UnityEngine {
             try {
                 method.Invoke(mb, args.Take(method.GetParameters().Length).ToArray());
             } catch (TargetInvocationException e) {
-                Exceptions.Add(e.InnerException);
-                Debug.LogError(e.InnerException.GetType().Name + " in " + mb.GetType().Name + "." + message + ": " + e.InnerException.Message);
+                Report(e.InnerException, mb.GetType().Name + "." + message);
             }
+        }
+
+        // As Unity does, an exception in the game's code is logged and the frame goes on.
+        private static void Report(Exception e, string where) {
+            Exceptions.Add(e);
+            Debug.LogError(e.GetType().Name + " in " + where + ": " + e.Message);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
@@ -237,8 +246,7 @@ namespace UnityEngine {
             try {
                 more = c.routine.MoveNext();
             } catch (Exception e) {
-                Exceptions.Add(e);
-                Debug.LogError(e.GetType().Name + " in coroutine of " + c.owner.GetType().Name + ": " + e.Message);
+                Report(e, "a coroutine of " + c.owner.GetType().Name);
                 more = false;
             }
             if (!more) { c.done = true; return; }
