@@ -27,14 +27,9 @@ public class Character : MonoBehaviour {
         if (dropped.gameObject != gameObject) {
             return;
         }
-        var bounds = GetComponent<Collider2D>().bounds;
+        var body = GetComponent<Collider2D>();
         foreach (var other in FindObjectsOfType<Character>()) {
-            if (other == this) {
-                continue;
-            }
-            var otherBounds = other.GetComponent<Collider2D>().bounds;
-            if (bounds.min.x <= otherBounds.max.x && otherBounds.min.x <= bounds.max.x &&
-                bounds.min.y <= otherBounds.max.y && otherBounds.min.y <= bounds.max.y) {
+            if (other != this && body.IsTouching(other.GetComponent<Collider2D>())) {
                 var trigger = interactionsMap.GetTrigger(this, other);
                 if (trigger != null) {
                     GetComponent<Animator>().SetTrigger(trigger);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -35,13 +34,7 @@ public sealed class TestWorld : IDisposable {
         return UnityEngine.Object.FindObjectsOfType<Transform>(true).Select(t => t.gameObject).First(go => go.name == name);
     }
 
-    public static T Get<T>(object target, string field) {
-        for (var type = target.GetType(); type != null; type = type.BaseType) {
-            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (info != null) return (T)info.GetValue(target);
-        }
-        throw new ArgumentException(field);
-    }
+    public static T Get<T>(object target, string field) { return (T)Scenes.Field(target, field).GetValue(target); }
 
     public static void Run(params string[] commands) {
         foreach (var command in commands) Assert.True(Program.Execute(command));

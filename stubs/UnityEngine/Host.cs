@@ -70,7 +70,7 @@ namespace UnityEngine {
             for (int i = 0; i < colliders.Count; i++) {
                 for (int j = i + 1; j < colliders.Count; j++) {
                     Collider2D a = colliders[i], b = colliders[j];
-                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Physics2D.Overlap(a.bounds, b.bounds)) {
+                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && a.IsTouching(b)) {
                         SendMessage(a.gameObject, "OnTriggerStay2D", b);
                         SendMessage(b.gameObject, "OnTriggerStay2D", a);
                     }
@@ -333,7 +333,7 @@ namespace UnityEngine {
             return go;
         }
 
-        private static IEnumerable<FieldInfo> SerializedFields(Type type) {
+        internal static IEnumerable<FieldInfo> SerializedFields(Type type) {
             for (var t = type; t != null && t != typeof(object); t = t.BaseType) {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
                     if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)))

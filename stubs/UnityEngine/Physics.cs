@@ -18,6 +18,12 @@ namespace UnityEngine {
                 return new Bounds(center, new Vector3(Mathf.Abs(Size.x * scale.x), Mathf.Abs(Size.y * scale.y), 0));
             }
         }
+
+        /// <summary>Whether the two boxes overlap in x and y.</summary>
+        public bool IsTouching(Collider2D other) {
+            Bounds a = bounds, b = other.bounds;
+            return a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
+        }
     }
 
     public class BoxCollider2D : Collider2D {
@@ -69,10 +75,6 @@ namespace UnityEngine {
                 }
             }
             return tMin <= tMax ? tMin : (float?)null;
-        }
-
-        internal static bool Overlap(Bounds a, Bounds b) {
-            return a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
         }
     }
 

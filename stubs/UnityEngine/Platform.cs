@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 
@@ -128,8 +127,7 @@ namespace UnityEngine {
         private static void Fields(JsonTypeInfo info) {
             if (info.Kind != JsonTypeInfoKind.Object) return;
             info.Properties.Clear();
-            foreach (var f in info.Type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-                if (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+            foreach (var f in Host.SerializedFields(info.Type)) {
                 var property = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
                 property.Get = f.GetValue;
                 property.Set = f.SetValue;
