@@ -76,11 +76,13 @@ public class AudioPlayer : MonoBehaviour {
     }
 
     void Awake() {
-        // A duplicate destroys its GameObject, but the rest of Awake still runs for it this frame.
+        // A duplicate destroys its GameObject and does nothing else.
         if (Instance == null)
             Instance = this;
-        else
+        else {
             Destroy (this.gameObject);
+            return;
+        }
 
 
         bgAudioSource = GetComponent<AudioSource> ();
@@ -138,7 +140,7 @@ public class AudioPlayer : MonoBehaviour {
     /// <summary>
     /// A null track plays the default looping background, and only if music is not turned off. A
     /// given track is one-shot and always plays, even when music is off; when it ends the default
-    /// track resumes and the callback fires.
+    /// track resumes and the callback fires, unless StopBackgroundTrack stopped it.
     /// </summary>
     public void PlayBackgroundTrack(AudioClip bgTrack = null, OnBGTrackCompleted callback = null) {
         bool isBGTemporary = false;
@@ -170,6 +172,7 @@ public class AudioPlayer : MonoBehaviour {
         // already idle source.
         if (isPlayingBackgroundTrack) {
             bgAudioSource.Stop ();
+            StopAllCoroutines ();
             isPlayingBackgroundTrack = false;
         }
     }

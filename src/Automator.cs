@@ -41,10 +41,10 @@ public class Automator : ScriptableObject {
         };
 
         p.Start ();
-        // Stdout is read fully before stderr, and both are read before WaitForExit. A script that
-        // fills the stderr pipe first can block both processes.
+        // Stderr is read alongside stdout, so a script that fills either pipe first can't block.
+        var errorTask = p.StandardError.ReadToEndAsync();
         var output = p.StandardOutput.ReadToEnd();
-        var error = p.StandardError.ReadToEnd();
+        var error = errorTask.Result;
         p.WaitForExit ();
 
         if (p.ExitCode == 0) {

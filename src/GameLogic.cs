@@ -87,6 +87,7 @@ public class GameLogic : MonoBehaviour
 	 * A boolean that is used to determine if draggables will animate their initial fall
 	 */
 	[Tooltip("If checked, Draggables will animate their initial fall")]
+	[SerializeField]
 	private bool animateDraggablesOnLoad;
 
 	/// <summary>
@@ -376,6 +377,7 @@ public class GameLogic : MonoBehaviour
 
 		Draggable.OnAnyDraggedStartEvent -= EnableScrollers;
 		Draggable.OnAnyDraggedEndEvent -= DisableScrollers;
+		InputHandler.OnTapStartSuperEvent -= OnFirstInteraction;
 
 		loadingScreen.OnHiddenEvent -= OnLoadingScreenHidden;
 		if (exitSceneNavigator)

@@ -63,10 +63,8 @@ public class InstructionSet : MonoBehaviour {
     }
 
     void OnDestroy() {
-        // Unsubscribes only Instruction components on this GameObject. Listed instructions on
-        // other objects keep their handler.
-        var components = GetComponents<Instruction>();
-        foreach (var instruction in components) {
+        // Unsubscribes every listed instruction, wherever it lives.
+        foreach (var instruction in instructions) {
             instruction.OnCompletionEvent -= GoToNextInstruction;
         }
     }

@@ -24,7 +24,7 @@ public static class LayerMaskExtensions {
             Debug.LogErrorFormat("[{0}]", string.Join(",", layerNames));
         }
 
-        return layerNames[0];
+        return layerNames.Length > 0 ? layerNames[0] : string.Empty;
     }
 
     public static int MaskToLayer(this LayerMask original) {

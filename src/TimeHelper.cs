@@ -19,7 +19,7 @@ public static class TimeHelper {
 
     // Example: Apr 10, 2020 12:15PM
     public static String ParseableFormatDateTime(DateTime dateTime) {
-        return dateTime.ToString(GetParseableFormat());
+        return dateTime.ToString(GetParseableFormat(), CultureInfo.InvariantCulture);
     }
 
     // Example: Apr 10, 2020 at 12:15pm
@@ -49,7 +49,7 @@ public static class TimeHelper {
         if (delta < 119 * MINUTE)
             return "an hour ago";
         if (delta < 2 * DAY)
-            return ts.Hours + " hours ago";
+            return (int)ts.TotalHours + " hours ago";
         if (delta < 30 * DAY)
             return ts.Days + " days ago";
         if (delta < 12 * MONTH) {

@@ -71,6 +71,25 @@ public class ExampleTests {
                 System.Environment.SetEnvironmentVariable("AIRTABLE_API_KEY", "test-key");
                 automator.FetchAirtableData();
                 Assert.Contains("Error: Download failed", world.Log);
+
+                // A long error page fills the script's stderr before its stdout ends.
+                listener = new TcpListener(IPAddress.Loopback, port);
+                listener.Start();
+                var page = new string('x', 200000);
+                System.Threading.Tasks.Task.Run(() => {
+                    using (var client = listener.AcceptTcpClient()) {
+                        var stream = client.GetStream();
+                        var request = new StreamReader(stream);
+                        while (!string.IsNullOrEmpty(request.ReadLine())) { }
+                        var bytes = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 500 Server Error\r\nContent-Length: " + page.Length + "\r\nConnection: close\r\n\r\n" + page);
+                        stream.Write(bytes, 0, bytes.Length);
+                    }
+                });
+                var fetch = new System.Threading.Thread(automator.FetchAirtableData) { IsBackground = true };
+                fetch.Start();
+                Assert.True(fetch.Join(30000));
+                Assert.Contains("Error: Assets: HTTP 500 " + page, world.Log);
+                listener.Stop();
             } finally {
                 Directory.SetCurrentDirectory(previous);
             }

@@ -28,7 +28,15 @@ public class LibraryTests {
         Assert.Equal("Apr 10, 2020 12:15PM", TimeHelper.ParseableFormatDateTime(time));
         Assert.Equal("Apr 10, 2020 at 12:15pm", TimeHelper.ReadableFormatDateTime(time));
         Assert.Equal(time, TimeHelper.GetDateTimeForString("Apr 10, 2020 12:15PM"));
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+        try {
+            Assert.Equal(time, TimeHelper.GetDateTimeForString(TimeHelper.ParseableFormatDateTime(time)));
+        } finally {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
         Assert.Equal("a minute ago", TimeHelper.HumanElapsedTime(DateTime.Now.AddSeconds(-90)));
+        Assert.Equal("30 hours ago", TimeHelper.HumanElapsedTime(DateTime.Now.AddHours(-30)));
         Assert.Equal("3 days ago", TimeHelper.HumanElapsedTime(DateTime.Now.AddDays(-3).AddMinutes(-1)));
         Assert.Equal("2 years ago", TimeHelper.HumanElapsedTime(DateTime.Now.AddDays(-800)));
     }

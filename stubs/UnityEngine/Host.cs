@@ -264,7 +264,7 @@ namespace UnityEngine {
             }
         }
 
-        private static void StopCoroutines(MonoBehaviour owner) {
+        internal static void StopCoroutines(MonoBehaviour owner) {
             foreach (var c in coroutines.Where(c => c.owner == (object)owner)) c.done = true;
         }
 

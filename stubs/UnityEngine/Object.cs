@@ -134,6 +134,7 @@ namespace UnityEngine {
         [NonSerialized] internal bool awoken, started, enableSent;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
+        public void StopAllCoroutines() { Host.StopCoroutines(this); }
     }
 
     public class ScriptableObject : Object {
