@@ -3,7 +3,6 @@ using UnityEngine;
 [RequireComponent(typeof(Base))]
 [RequireComponent(typeof(Animator))]
 [RequireComponent(typeof(Collider2D))]
-[RequireComponent(typeof(Animator))]
 [DisallowMultipleComponent]
 public class Destroyer : MonoBehaviour {
     private static readonly string OnDestroyedTrigger = "OnDestroyedSomething";

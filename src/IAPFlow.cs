@@ -140,7 +140,6 @@ public class IAPFlow : MonoBehaviour
         if (newOverlay != null)
         {
             newOverlay.SetActive(true);
-            newOverlay.SetActive(true);
         }
 
         currentOverlay = newOverlay;
