@@ -185,8 +185,7 @@ public class AudioPlayer : MonoBehaviour {
         // The preference is flipped and saved first, then read back to decide whether to stop or
         // play.
         PrefersMusicOff = !PrefersMusicOff;
-        var prefersBGOff = PrefersMusicOff;
-        if (prefersBGOff) {
+        if (PrefersMusicOff) {
             StopBackgroundTrack ();
         } else {
             PlayBackgroundTrack (null);

@@ -60,8 +60,7 @@ public class DragCoordinator : MonoBehaviour {
                 this.pureTouchOffset = this.draggedObject.GetDragPosition() - this.inputHandler.CurrentTouchPosition;
                 this.touchOffset = pureTouchOffset;
                 if (applyUXTouchOffset) {
-                    var uxOffset = -uxTouchOffset;
-                    this.touchOffset += uxOffset;
+                    this.touchOffset -= uxTouchOffset;
                 }
 
                 if (applyHeightOffset) {

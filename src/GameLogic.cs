@@ -247,11 +247,10 @@ public class GameLogic : MonoBehaviour
 		if (rememberGameState)
 		{
 			GameData gameData = gameSerializer.DeserializeGameData();
-			bool shouldResetData = false;
 
 			// A missing save always forces a reset. The short-circuit then keeps GetVersion from
 			// being called on null.
-			shouldResetData = shouldResetData || gameData == null;
+			bool shouldResetData = gameData == null;
 
 			// An empty threshold turns the version check off. Values are compared as
 			// System.Version, so a save at 1.2 is below a threshold of 1.10 and gets reset. A

@@ -31,9 +31,7 @@ public static class TimeHelper {
     }
 
     public static DateTime GetDateTimeForString(string parseableTimeString) {
-        CultureInfo provider = CultureInfo.InvariantCulture;
-        DateTime dateTime = DateTime.ParseExact(parseableTimeString, GetParseableFormat(), provider);
-        return dateTime;
+        return DateTime.ParseExact(parseableTimeString, GetParseableFormat(), CultureInfo.InvariantCulture);
     }
 
     public static string HumanElapsedTime(DateTime yourDate) {

@@ -63,9 +63,7 @@ public static class World
         float relativeHeight = Mathf.Abs(y - MinBounds.y);
         // Absolute distance means points below the bottom mirror those above it instead of going
         // below MinBounds.z.
-        float tranlatedZIndex = (relativeHeight * zIndexTransformFactor) + MinBounds.z;
-
-        return tranlatedZIndex;
+        return (relativeHeight * zIndexTransformFactor) + MinBounds.z;
     }
 
     public static float GetBottomOfTheWorld()
